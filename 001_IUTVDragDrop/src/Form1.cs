@@ -533,9 +533,10 @@ namespace IUTV_DragDrop
 			
 			if (allowDrop)
 			{
-				// Bit 8 of KeyState is the Ctrl key. Ctrl gives Copy only if the source offered
-				// Copy; any other drag is a Move.
-				if ( ((e.KeyState & 8) == 8) && ((e.AllowedEffect & DragDropEffects.Copy) == DragDropEffects.Copy) )
+				// Bit 8 of KeyState is the Ctrl key; Mono's drag events leave KeyState 0, so Ctrl is
+				// also read from the keyboard. Ctrl gives Copy only if the source offered Copy; any
+				// other drag is a Move.
+				if ( ((e.KeyState & 8) == 8 || (Control.ModifierKeys & Keys.Control) == Keys.Control) && ((e.AllowedEffect & DragDropEffects.Copy) == DragDropEffects.Copy) )
 				{
 					e.Effect = DragDropEffects.Copy;
 				}

@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using LidorSystems.IntegralUI;
+using LidorSystems.IntegralUI.Lists;
+using Xunit;
+using static Ui;
+using Form1 = IUTV_Explorer.Form1;
+using TreeNode = LidorSystems.IntegralUI.Lists.TreeNode;
+using TreeView = LidorSystems.IntegralUI.Lists.TreeView;
+
+/// <summary>
+/// Each test runs in a new working folder whose "C:\Program Files" holds the folders a (with a
+/// subfolder s and a 2000-byte file x.txt) and b, and the file readme.txt.
+/// </summary>
+public class ExplorerFormTests : IDisposable
+{
+	readonly string home = Environment.CurrentDirectory;
+	readonly string work = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+	public ExplorerFormTests()
+	{
+		string root = Path.Combine(work, "C:\\Program Files");
+		Directory.CreateDirectory(Path.Combine(root, "a", "s"));
+		Directory.CreateDirectory(Path.Combine(root, "b"));
+		File.WriteAllBytes(Path.Combine(root, "a", "x.txt"), new byte[2000]);
+		File.WriteAllText(Path.Combine(root, "readme.txt"), "");
+		Environment.CurrentDirectory = work;
+	}
+
+	public void Dispose()
+	{
+		Environment.CurrentDirectory = home;
+		Directory.Delete(work, true);
+	}
+
+	static Form1 Open()
+	{
+		Form1 form = new Form1();
+		form.Show();
+		return form;
+	}
+
+	static TreeNode Node(TreeView tree, string text)
+	{
+		return tree.Nodes.Cast<TreeNode>().Single(node => node.Text == text);
+	}
+
+	static void Click(Form1 form, string menu)
+	{
+		Get<MenuItem>(form, menu).PerformClick();
+	}
+
+	[Fact]
+	public void E1_StartListsFoldersThenFilesAndSelectsTheFirst()
+	{
+		using (Form1 form = Open())
+		{
+			TreeView tree = Get<TreeView>(form, "treeView1");
+			Assert.Equal(new[] { "a", "b" }, Texts(tree.Nodes).Take(2).OrderBy(text => text));
+			Assert.Equal("readme.txt", tree.Nodes[2].Text);
+			Assert.Equal(1, Node(tree, "a").StateImageIndex);
+			Assert.Equal(new[] { "Empty" }, Texts(Node(tree, "a").Nodes));
+			Assert.Equal(0, Node(tree, "b").Nodes.Count);
+			Assert.Equal(2, tree.Nodes[2].ImageIndex);
+			Assert.Same(tree.Nodes[0], tree.SelectedNode);
+		}
+	}
+
+	[Fact]
+	public void E1_WithoutTheRootTheErrorBoxShows()
+	{
+		Directory.Delete(Path.Combine(work, "C:\\Program Files"), true);
+		Form1 form = new Form1();
+		Assert.Equal("The specified directory doesn't exist", MessageBoxText(form.Show));
+		Assert.Equal(0, Get<TreeView>(form, "treeView1").Nodes.Count);
+		form.Dispose();
+	}
+
+	[Fact]
+	public void E4_LookMenusMoveTheirChecksAndSetTheTree()
+	{
+		using (Form1 form = Open())
+		{
+			TreeView tree = Get<TreeView>(form, "treeView1");
+			Click(form, "mnuClassic");
+			Assert.Equal(LidorSystems.IntegralUI.Style.VisualStyle.Classic, tree.VisualStyle);
+			Assert.True(Get<MenuItem>(form, "mnuClassic").Checked);
+			Assert.False(Get<MenuItem>(form, "mnuVista").Checked);
+			Click(form, "mnuThemed");
+			Assert.False(tree.UseTheme);
+			Assert.False(Get<MenuItem>(form, "mnuThemed").Checked);
+			string[] items = { "menuItem3", "menuItem7", "menuItem5", "menuItem8" };
+			ListItemHighlightType[] types = { ListItemHighlightType.None, ListItemHighlightType.TextOnly, ListItemHighlightType.Partial, ListItemHighlightType.Full };
+			for (int i = 0; i < items.Length; i++)
+			{
+				Click(form, items[i]);
+				Assert.Equal(types[i], tree.ItemHighlightType);
+				Assert.Equal(new[] { i == 0, i == 1, i == 2, i == 3 }, items.Select(item => Get<MenuItem>(form, item).Checked));
+			}
+		}
+	}
+
+	[Fact]
+	public void E9_FadingMenusMoveTheirChecksAndSetTheTree()
+	{
+		using (Form1 form = Open())
+		{
+			TreeView tree = Get<TreeView>(form, "treeView1");
+			Click(form, "mnuFadingOffice2007");
+			Assert.Equal(FadingEffect.Office2007, tree.FadingEffect);
+			Assert.False(Get<MenuItem>(form, "mnuFadingDefault").Checked);
+			Click(form, "menuItem21");
+			Assert.Equal(FadingSpeed.VeryFast, tree.FadingSpeed);
+			Click(form, "menuItem18");
+			Assert.Equal(FadingSpeed.Normal, tree.FadingSpeed);
+			Assert.True(Get<MenuItem>(form, "menuItem18").Checked);
+			Assert.False(Get<MenuItem>(form, "menuItem21").Checked);
+		}
+	}
+
+	[Fact]
+	public void E10_ShowEncodingRebuildsTwoLineNodesAndTurnsBack()
+	{
+		using (Form1 form = Open())
+		{
+			TreeView tree = Get<TreeView>(form, "treeView1");
+			int oneLine = RowOf(tree, tree.Nodes[0]).Height;
+			Click(form, "mnuEncoding");
+			Assert.Same(Get<ImageList>(form, "largeImages"), tree.ImageList);
+			Assert.Equal(new Padding(2, 4, 2, 4), tree.NodeFormatStyle.Padding);
+			Assert.Equal(new[] { "a - File Folder", "Folders 1, Files 1" }, Node(tree, "a").Lines);
+			Assert.Equal(new[] { "readme.txt - File", "0 KB" }, Node(tree, "readme.txt").Lines);
+			Assert.Equal(2 * (tree.Font.Height + 8), RowOf(tree, tree.Nodes[0]).Height);
+			Click(form, "mnuEncoding");
+			Assert.Same(Get<ImageList>(form, "smallImages"), tree.ImageList);
+			Assert.Null(Node(tree, "a").Content);
+			Assert.Equal(oneLine, RowOf(tree, tree.Nodes[0]).Height);
+		}
+	}
+
+	[Fact]
+	public void E11_ExitClosesTheWindow()
+	{
+		Form1 form = Open();
+		Click(form, "mnuExit");
+		Assert.True(form.IsDisposed);
+	}
+}
