@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -146,5 +147,144 @@ public class ExplorerFormTests : IDisposable
 		Form1 form = Open();
 		Click(form, "mnuExit");
 		Assert.True(form.IsDisposed);
+	}
+
+	/// <summary>
+	/// A press and release at x in the node's row: 6 is the expand mark, 20 the check box.
+	/// </summary>
+	static void ClickAt(TreeView tree, TreeNode node, int x)
+	{
+		int y = RowOf(tree, node).Y + 4;
+		Press(tree, "OnMouseDown", x, y);
+		Press(tree, "OnMouseUp", x, y);
+	}
+
+	[Fact]
+	public void E2_OpeningLoadsTheFolderFromDiskAndClosingDropsIt()
+	{
+		using (Form1 form = Open())
+		{
+			TreeView tree = Get<TreeView>(form, "treeView1");
+			TreeNode a = Node(tree, "a");
+			ClickAt(tree, a, 6);
+			Assert.Equal(new[] { "s", "x.txt" }, Texts(a.Nodes));
+			Assert.Same(a.Nodes[0], tree.GetNodeAt(new Point(0, RowOf(tree, a).Bottom + 1)));
+			Directory.CreateDirectory(Path.Combine(work, "C:\\Program Files", "a", "t"));
+			ClickAt(tree, a, 6);
+			Assert.Equal(new[] { "Empty" }, Texts(a.Nodes));
+			Call(tree, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, RowOf(tree, a).X + 2, RowOf(tree, a).Y + 4, 0));
+			Assert.Equal(new[] { "s", "t", "x.txt" }, Texts(a.Nodes).OrderBy(text => text));
+		}
+	}
+
+	[Fact]
+	public void E3_CheckBoxesTakeTwoOrThreeStates()
+	{
+		using (Form1 form = Open())
+		{
+			TreeView tree = Get<TreeView>(form, "treeView1");
+			TreeNode b = Node(tree, "b");
+			ClickAt(tree, b, 20);
+			Assert.Equal(CheckState.Unchecked, b.checkState);
+			Click(form, "mnuCheckBoxes");
+			CheckState[] states = new CheckState[3];
+			for (int i = 0; i < 3; i++)
+			{
+				ClickAt(tree, b, 20);
+				states[i] = b.checkState;
+			}
+			Assert.Equal(new[] { CheckState.Checked, CheckState.Unchecked, CheckState.Checked }, states);
+			Click(form, "mnuThreeState");
+			Assert.Equal(CheckMode.ThreeState, tree.CheckMode);
+			for (int i = 0; i < 3; i++)
+			{
+				ClickAt(tree, b, 20);
+				states[i] = b.checkState;
+			}
+			Assert.Equal(new[] { CheckState.Indeterminate, CheckState.Unchecked, CheckState.Checked }, states);
+		}
+	}
+
+	[Fact]
+	public void E5_LabelEditSetsTheTextOnEnterAndKeepsItOnEscape()
+	{
+		using (Form1 form = Open())
+		{
+			TreeView tree = Get<TreeView>(form, "treeView1");
+			TreeNode b = Node(tree, "b");
+			tree.SelectedNode = b;
+			Call(tree, "OnKeyDown", new KeyEventArgs(Keys.F2));
+			Assert.Empty(tree.Controls);
+			Click(form, "mnuAllowEdit");
+			foreach (Keys key in new[] { Keys.Enter, Keys.Escape })
+			{
+				Call(tree, "OnKeyDown", new KeyEventArgs(Keys.F2));
+				TextBox box = tree.Controls.OfType<TextBox>().Single();
+				Assert.Equal("b", box.Text);
+				box.Text = "c";
+				Call(box, "OnKeyDown", new KeyEventArgs(key));
+				Assert.Empty(tree.Controls);
+				Assert.Equal(key == Keys.Enter ? "c" : "b", b.Text);
+				b.Text = "b";
+			}
+		}
+	}
+
+	[Fact]
+	public void E6_ADraggedNodeMovesOrIsCopiedWhereItIsDropped()
+	{
+		using (Form1 form = Open())
+		{
+			TreeView tree = Get<TreeView>(form, "treeView1");
+			TreeNode a = Node(tree, "a"), b = Node(tree, "b");
+			Click(form, "mnuDragDrop");
+			Assert.True(tree.AllowDrag && tree.AllowDrop);
+			Rectangle row = RowOf(tree, b);
+			Drop(tree, a, new Point(row.X, row.Y + row.Height / 2));
+			Assert.Same(b, a.Parent);
+			Drop(tree, a, new Point(row.X, tree.Height - 4), true);
+			Assert.Equal(new[] { "b", "readme.txt", "a" }, Texts(tree.Nodes));
+			Assert.Same(b, a.Parent);
+		}
+	}
+
+	[Fact]
+	public void E7_SelectionCheckChecksEverySelectedNode()
+	{
+		using (Form1 form = Open())
+		{
+			TreeView tree = Get<TreeView>(form, "treeView1");
+			Click(form, "mnuCheckBoxes");
+			Click(form, "menuItem10");
+			tree.Nodes[1].Selected = true;
+			Click(form, "mnuAllowSelCheck");
+			Assert.True(tree.AllowSelectionCheck);
+			ClickAt(tree, tree.Nodes[0], 20);
+			Assert.Equal(new[] { CheckState.Checked, CheckState.Checked, CheckState.Unchecked }, tree.Nodes.Cast<TreeNode>().Select(node => node.checkState).ToArray());
+			Click(form, "mnuAllowSelCheck");
+			ClickAt(tree, tree.Nodes[0], 20);
+			Assert.Equal(new[] { CheckState.Unchecked, CheckState.Checked, CheckState.Unchecked }, tree.Nodes.Cast<TreeNode>().Select(node => node.checkState).ToArray());
+		}
+	}
+
+	[Fact]
+	public void E8_SelectionModesAndSelectAll()
+	{
+		using (Form1 form = Open())
+		{
+			TreeView tree = Get<TreeView>(form, "treeView1");
+			MenuItem selectAll = Get<MenuItem>(form, "mnuSelectAll");
+			Click(form, "menuItem6");
+			Assert.Equal(SelectionMode.None, tree.SelectionMode);
+			Assert.False(selectAll.Enabled);
+			Ui.Click(tree, tree.Nodes[2]);
+			Assert.Same(tree.Nodes[0], tree.SelectedNode);
+			Click(form, "menuItem12");
+			Assert.Equal(SelectionMode.MultiExtended, tree.SelectionMode);
+			Assert.True(selectAll.Enabled);
+			selectAll.PerformClick();
+			Assert.Equal(4, tree.SelectedNodes.Count);
+			Assert.True(Node(tree, "a").Nodes[0].Selected && tree.Nodes[2].Selected);
+		}
 	}
 }

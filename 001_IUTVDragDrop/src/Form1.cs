@@ -650,20 +650,16 @@ namespace IUTV_DragDrop
 
 						targetListView.BeginUpdate();
 
-						if (e.Effect == DragDropEffects.Copy)
+						if (targetPos >= 0)
+						{
+							targetListView.Items.Insert(targetPos, new ListViewItem(node.Text, 0));
+						}
+						else
 						{
 							targetListView.Items.Add(new ListViewItem(node.Text, 0));
 						}
-						else if (e.Effect == DragDropEffects.Move)
+						if (e.Effect == DragDropEffects.Move)
 						{
-							if (targetPos >= 0)
-							{
-								targetListView.Items.Insert(targetPos, new ListViewItem(node.Text, 0));
-							}
-							else
-							{
-								targetListView.Items.Add(new ListViewItem(node.Text, 0));
-							}
 							node.Remove();
 						}
 		
@@ -796,7 +792,8 @@ namespace IUTV_DragDrop
 							{								
 								// A negative dropPos means drop onto targetNode as a child.
 								// Otherwise it is an index into targetNode's sibling collection,
-								// either its parent's nodes or the root nodes.
+								// either its parent's nodes or the root nodes; it is incremented so
+								// that the dropped nodes keep their order.
 								int dropPos = targetTreeView.GetDropPos(targetNode, targetPoint);
 								
 								if (e.Effect == DragDropEffects.Copy)
@@ -807,11 +804,11 @@ namespace IUTV_DragDrop
 										{
 											if (targetNode.Parent != null)
 											{
-												targetNode.Parent.Nodes.Insert(dropPos, (TreeNode)node.Clone());
+												targetNode.Parent.Nodes.Insert(dropPos++, (TreeNode)node.Clone());
 											}
 											else
 											{
-												targetTreeView.Nodes.Insert(dropPos, (TreeNode)node.Clone());
+												targetTreeView.Nodes.Insert(dropPos++, (TreeNode)node.Clone());
 											}
 										}
 										else
@@ -828,11 +825,11 @@ namespace IUTV_DragDrop
 										{
 											if (targetNode.Parent != null)
 											{
-												targetNode.Parent.Nodes.Insert(dropPos, nodes[0]);
+												targetNode.Parent.Nodes.Insert(dropPos++, nodes[0]);
 											}
 											else
 											{
-												targetTreeView.Nodes.Insert(dropPos, nodes[0]);
+												targetTreeView.Nodes.Insert(dropPos++, nodes[0]);
 											}
 										}
 										else
