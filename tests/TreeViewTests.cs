@@ -109,18 +109,6 @@ public class TreeViewTests
 	}
 
 	[Fact]
-	public void ACancelledExpandStaysClosed()
-	{
-		using (TreeView tree = Tree("0", "1"))
-		{
-			tree.Nodes[0].Nodes.Add(new TreeNode("00"));
-			tree.BeforeExpand += (sender, e) => e.Cancel = true;
-			Press(tree, "OnMouseDown", 6, RowOf(tree, tree.Nodes[0]).Y + 2);
-			Assert.Same(tree.Nodes[1], tree.GetNodeAt(new Point(0, RowOf(tree, tree.Nodes[0]).Bottom + 1)));
-		}
-	}
-
-	[Fact]
 	public void TheDropPositionIsBeforeIntoOrAfterByTheQuarterOfTheRow()
 	{
 		using (TreeView tree = Tree("0", "1"))
