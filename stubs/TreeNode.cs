@@ -279,6 +279,7 @@ namespace LidorSystems.IntegralUI.Lists.Collections
 			{
 				list.Clear();
 				tree.Changed();
+				return;
 			}
 			while (list.Count > 0)
 			{

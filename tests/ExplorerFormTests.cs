@@ -187,21 +187,11 @@ public class ExplorerFormTests : IDisposable
 			ClickAt(tree, b, 20);
 			Assert.Equal(CheckState.Unchecked, b.checkState);
 			Click(form, "mnuCheckBoxes");
-			CheckState[] states = new CheckState[3];
-			for (int i = 0; i < 3; i++)
-			{
-				ClickAt(tree, b, 20);
-				states[i] = b.checkState;
-			}
-			Assert.Equal(new[] { CheckState.Checked, CheckState.Unchecked, CheckState.Checked }, states);
+			Func<CheckState[]> threeClicks = () => Enumerable.Range(0, 3).Select(i => { ClickAt(tree, b, 20); return b.checkState; }).ToArray();
+			Assert.Equal(new[] { CheckState.Checked, CheckState.Unchecked, CheckState.Checked }, threeClicks());
 			Click(form, "mnuThreeState");
 			Assert.Equal(CheckMode.ThreeState, tree.CheckMode);
-			for (int i = 0; i < 3; i++)
-			{
-				ClickAt(tree, b, 20);
-				states[i] = b.checkState;
-			}
-			Assert.Equal(new[] { CheckState.Indeterminate, CheckState.Unchecked, CheckState.Checked }, states);
+			Assert.Equal(new[] { CheckState.Indeterminate, CheckState.Unchecked, CheckState.Checked }, threeClicks());
 		}
 	}
 
