@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using LidorSystems.IntegralUI;
 using LidorSystems.IntegralUI.Lists;
@@ -13,7 +14,8 @@ using TreeView = LidorSystems.IntegralUI.Lists.TreeView;
 
 /// <summary>
 /// Each test runs in a new working folder whose "C:\Program Files" holds the folders a (with a
-/// subfolder s and a 2000-byte file x.txt) and b, and the file readme.txt.
+/// subfolder s, which holds the file y.txt, and a 2000-byte file x.txt) and b, and the file
+/// readme.txt.
 /// </summary>
 public class ExplorerFormTests : IDisposable
 {
@@ -26,6 +28,7 @@ public class ExplorerFormTests : IDisposable
 		Directory.CreateDirectory(Path.Combine(root, "a", "s"));
 		Directory.CreateDirectory(Path.Combine(root, "b"));
 		File.WriteAllBytes(Path.Combine(root, "a", "x.txt"), new byte[2000]);
+		File.WriteAllText(Path.Combine(root, "a", "s", "y.txt"), "");
 		File.WriteAllText(Path.Combine(root, "readme.txt"), "");
 		Environment.CurrentDirectory = work;
 	}
@@ -168,6 +171,7 @@ public class ExplorerFormTests : IDisposable
 			TreeNode a = Node(tree, "a");
 			ClickAt(tree, a, 6);
 			Assert.Equal(new[] { "s", "x.txt" }, Texts(a.Nodes));
+			Assert.Equal(new[] { "Empty" }, Texts(a.Nodes[0].Nodes));
 			Assert.Same(a.Nodes[0], tree.GetNodeAt(new Point(0, RowOf(tree, a).Bottom + 1)));
 			Directory.CreateDirectory(Path.Combine(work, "C:\\Program Files", "a", "t"));
 			ClickAt(tree, a, 6);
@@ -175,6 +179,62 @@ public class ExplorerFormTests : IDisposable
 			Call(tree, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, RowOf(tree, a).X + 2, RowOf(tree, a).Y + 4, 0));
 			Assert.Equal(new[] { "s", "t", "x.txt" }, Texts(a.Nodes).OrderBy(text => text));
 		}
+	}
+
+	[DllImport("libc")]
+	static extern int chmod(string path, int mode);
+
+	[DllImport("libc")]
+	static extern int setfsuid(int fsuid);
+
+	/// <summary>
+	/// Runs the action with the file rights of the user nobody (65534), so that a folder with
+	/// mode 0 can't be read even when the tests run as root.
+	/// </summary>
+	static void AsNobody(Action action)
+	{
+		setfsuid(65534);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			setfsuid(0);
+		}
+	}
+
+	[Fact]
+	public void E1_E2_FoldersThatCannotBeReadAreSkippedOrOpenEmpty()
+	{
+		string root = Path.Combine(work, "C:\\Program Files"), a = Path.Combine(root, "a");
+		string c = Path.Combine(root, "c"), d = Path.Combine(root, "d");
+		Directory.CreateDirectory(c);
+		Directory.CreateDirectory(d);
+		File.WriteAllText(Path.Combine(d, "z.txt"), "");
+		chmod(c, 0);
+		chmod(Path.Combine(a, "s"), 0);
+		Form1 form = null;
+		AsNobody(() => form = Open());
+		using (form)
+		{
+			TreeView tree = Get<TreeView>(form, "treeView1");
+			Assert.Equal(new[] { "a", "b", "d", "readme.txt" }, Texts(tree.Nodes).OrderBy(text => text));
+			TreeNode node = Node(tree, "a");
+			AsNobody(() => ClickAt(tree, node, 6));
+			Assert.Equal(new[] { "x.txt" }, Texts(node.Nodes));
+			ClickAt(tree, node, 6);
+			chmod(Path.Combine(a, "s"), 493);
+			Directory.Delete(a, true);
+			ClickAt(tree, node, 6);
+			Assert.Empty(node.Nodes);
+			node = Node(tree, "d");
+			chmod(d, 0);
+			AsNobody(() => ClickAt(tree, node, 6));
+			Assert.Empty(node.Nodes);
+		}
+		chmod(c, 493);
+		chmod(d, 493);
 	}
 
 	[Fact]

@@ -613,20 +613,28 @@ namespace IUTV_Explorer
 
 			// Set the state images index, based on the attributes
 			node.StateImageIndex = this.GetStateImageIndex(di.Attributes);
-			// The folder and file counts are read once here. They are not refreshed until the node
-			// is rebuilt on a later expand or a menu rebuild.
-			if (this.mnuEncoding.Checked == true)
+			try
 			{
-				node.Content = @"<div><p><b><font color=""#006E12"">" + di.Name + @"</font></b> - ";
-				node.Content += @"<font color=""#0066CC"">File Folder</font></p>";
-				node.Content += @"<p style=""textcolor:Gray"">Folders <font color=""Black"">" + di.GetDirectories().Length.ToString() + "</font>, ";
-				node.Content += @"Files <font color=""Black"">" + di.GetFiles().Length.ToString() + @"</font></p></div>";
+				// The folder and file counts are read once here. They are not refreshed until the node
+				// is rebuilt on a later expand or a menu rebuild.
+				if (this.mnuEncoding.Checked == true)
+				{
+					node.Content = @"<div><p><b><font color=""#006E12"">" + di.Name + @"</font></b> - ";
+					node.Content += @"<font color=""#0066CC"">File Folder</font></p>";
+					node.Content += @"<p style=""textcolor:Gray"">Folders <font color=""Black"">" + di.GetDirectories().Length.ToString() + "</font>, ";
+					node.Content += @"Files <font color=""Black"">" + di.GetFiles().Length.ToString() + @"</font></p></div>";
+				}
+				// Add a dummy node, if the directory contains other directories or files
+				// to force the expand mark (+) to be added
+				if (di.GetDirectories().Length > 0 || di.GetFiles().Length > 0)
+				{
+					node.Nodes.Add(new LidorSystems.IntegralUI.Lists.TreeNode("Empty"));
+				}
 			}
-			// Add a dummy node, if the directory contains other directories
-			// to force the expand mark (+) to be added
-			if (di.GetDirectories().Length > 0)
+			catch (System.UnauthorizedAccessException)
 			{
-				node.Nodes.Add(new LidorSystems.IntegralUI.Lists.TreeNode("Empty"));
+				// A folder the user may not read is skipped, as "System Volume Information" is
+				return;
 			}
 
 			// Add the new node to the treeview or any parent node
@@ -707,19 +715,30 @@ namespace IUTV_Explorer
 				// current contents.
 				node.Nodes.Clear();
 
-				if (node.Tag is System.IO.DirectoryInfo)
+				try
 				{
-					System.IO.DirectoryInfo di = (System.IO.DirectoryInfo) node.Tag;
-					foreach (System.IO.DirectoryInfo tempDi in di.GetDirectories())
+					if (node.Tag is System.IO.DirectoryInfo)
 					{
-						LoadDirectoryInTreeView(node, tempDi);
-					}
+						System.IO.DirectoryInfo di = (System.IO.DirectoryInfo) node.Tag;
+						foreach (System.IO.DirectoryInfo tempDi in di.GetDirectories())
+						{
+							LoadDirectoryInTreeView(node, tempDi);
+						}
 
-					// Add the files from the directory
-					foreach (System.IO.FileInfo fi in di.GetFiles())
-					{
-						LoadFileInTreeView(node, fi);
+						// Add the files from the directory
+						foreach (System.IO.FileInfo fi in di.GetFiles())
+						{
+							LoadFileInTreeView(node, fi);
+						}
 					}
+				}
+				catch (System.UnauthorizedAccessException)
+				{
+					// A folder the user may not read opens empty
+				}
+				catch (System.IO.DirectoryNotFoundException)
+				{
+					// So does a folder deleted since it was listed
 				}
 
 				// Resume paint to show the new information
