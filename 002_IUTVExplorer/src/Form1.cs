@@ -626,7 +626,7 @@ namespace IUTV_Explorer
 				}
 				// Add a dummy node, if the directory contains other directories or files
 				// to force the expand mark (+) to be added
-				if (di.GetDirectories().Length > 0 || di.GetFiles().Length > 0)
+				if (di.GetFileSystemInfos().Length > 0)
 				{
 					node.Nodes.Add(new LidorSystems.IntegralUI.Lists.TreeNode("Empty"));
 				}
