@@ -20,7 +20,7 @@ public class DragDropFormTests
 	}
 
 	[Fact]
-	public void D1_StartRebuildsTheSourceBesideATargetTreeAsTall()
+	public void StartRebuildsTheSourceBesideATargetTreeAsTall()
 	{
 		using (Form1 form = Open())
 		{
@@ -43,7 +43,7 @@ public class DragDropFormTests
 	}
 
 	[Fact]
-	public void D2_BothTreesTakeTheModeAndOnlyCustomEnablesSelection()
+	public void BothTreesTakeTheModeAndOnlyCustomEnablesSelection()
 	{
 		using (Form1 form = Open())
 		{
@@ -60,7 +60,7 @@ public class DragDropFormTests
 	}
 
 	[Fact]
-	public void D4_TheChosenTargetStandsAtTheSourcesTopAndHeight()
+	public void TheChosenTargetStandsAtTheSourcesTopAndHeight()
 	{
 		using (Form1 form = Open())
 		{
@@ -86,7 +86,7 @@ public class DragDropFormTests
 	}
 
 	[Fact]
-	public void D10_ResetRebuildsTheSourceAndEmptiesEveryTarget()
+	public void ResetRebuildsTheSourceAndEmptiesEveryTarget()
 	{
 		using (Form1 form = Open())
 		{
@@ -106,7 +106,7 @@ public class DragDropFormTests
 	}
 
 	[Fact]
-	public void D3_NoneWarnsAndFallsBackToOneTheOthersChangeClicks()
+	public void NoneWarnsAndFallsBackToOneTheOthersChangeClicks()
 	{
 		using (Form1 form = Open())
 		{
@@ -143,7 +143,7 @@ public class DragDropFormTests
 	}
 
 	[Fact]
-	public void D5_TheMarkerIsFullWidthOrAsWideAsTheLabel()
+	public void TheMarkerIsFullWidthOrAsWideAsTheLabel()
 	{
 		foreach (int marker in new[] { 0, 1 })
 		{
@@ -165,7 +165,7 @@ public class DragDropFormTests
 	}
 
 	[Fact]
-	public void D6_TheTextBoxAppendsTextsMovingOrCopying()
+	public void TheTextBoxAppendsTextsMovingOrCopying()
 	{
 		using (Form1 form = Open(0, false))
 		{
@@ -191,7 +191,7 @@ public class DragDropFormTests
 	}
 
 	[Fact]
-	public void D7_TheListInsertsBeforeOrAfterTheItemOrAppends()
+	public void TheListInsertsBeforeOrAfterTheItemOrAppends()
 	{
 		using (Form1 form = Open(1, false))
 		{
@@ -247,13 +247,13 @@ public class DragDropFormTests
 	}
 
 	[Fact]
-	public void D8_InCustomModeTheFormPlacesTheNodes()
+	public void InCustomModeTheFormPlacesTheNodes()
 	{
 		DropOnTargetTree(true);
 	}
 
 	[Fact]
-	public void D9_InPredefinedModeTheTreePlacesTheNodes()
+	public void InPredefinedModeTheTreePlacesTheNodes()
 	{
 		DropOnTargetTree(false);
 	}

@@ -57,7 +57,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E1_StartListsFoldersThenFilesAndSelectsTheFirst()
+	public void StartListsFoldersThenFilesAndSelectsTheFirst()
 	{
 		using (Form1 form = Open())
 		{
@@ -73,7 +73,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E1_WithoutTheRootTheErrorBoxShows()
+	public void WithoutTheRootTheErrorBoxShows()
 	{
 		Directory.Delete(Path.Combine(work, "C:\\Program Files"), true);
 		Form1 form = new Form1();
@@ -83,7 +83,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E4_LookMenusMoveTheirChecksAndSetTheTree()
+	public void LookMenusMoveTheirChecksAndSetTheTree()
 	{
 		using (Form1 form = Open())
 		{
@@ -107,7 +107,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E9_FadingMenusMoveTheirChecksAndSetTheTree()
+	public void FadingMenusMoveTheirChecksAndSetTheTree()
 	{
 		using (Form1 form = Open())
 		{
@@ -125,7 +125,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E10_ShowEncodingRebuildsTwoLineNodesAndTurnsBack()
+	public void ShowEncodingRebuildsTwoLineNodesAndTurnsBack()
 	{
 		using (Form1 form = Open())
 		{
@@ -145,7 +145,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E11_ExitClosesTheWindow()
+	public void ExitClosesTheWindow()
 	{
 		Form1 form = Open();
 		Click(form, "mnuExit");
@@ -163,7 +163,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E2_OpeningLoadsTheFolderFromDiskAndClosingDropsIt()
+	public void OpeningLoadsTheFolderFromDiskAndClosingDropsIt()
 	{
 		using (Form1 form = Open())
 		{
@@ -205,7 +205,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E1_E2_FoldersThatCannotBeReadAreSkippedOrOpenEmpty()
+	public void FoldersThatCannotBeReadAreSkippedOrOpenEmpty()
 	{
 		string root = Path.Combine(work, "C:\\Program Files"), a = Path.Combine(root, "a");
 		string c = Path.Combine(root, "c"), d = Path.Combine(root, "d");
@@ -238,7 +238,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E3_CheckBoxesTakeTwoOrThreeStates()
+	public void CheckBoxesTakeTwoOrThreeStates()
 	{
 		using (Form1 form = Open())
 		{
@@ -256,7 +256,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E5_LabelEditSetsTheTextOnEnterAndKeepsItOnEscape()
+	public void LabelEditSetsTheTextOnEnterAndKeepsItOnEscape()
 	{
 		using (Form1 form = Open())
 		{
@@ -281,7 +281,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E6_ADraggedNodeMovesOrIsCopiedWhereItIsDropped()
+	public void ADraggedNodeMovesOrIsCopiedWhereItIsDropped()
 	{
 		using (Form1 form = Open())
 		{
@@ -299,7 +299,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E7_SelectionCheckChecksEverySelectedNode()
+	public void SelectionCheckChecksEverySelectedNode()
 	{
 		using (Form1 form = Open())
 		{
@@ -318,7 +318,7 @@ public class ExplorerFormTests : IDisposable
 	}
 
 	[Fact]
-	public void E8_SelectionModesAndSelectAll()
+	public void SelectionModesAndSelectAll()
 	{
 		using (Form1 form = Open())
 		{
